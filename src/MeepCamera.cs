@@ -59,7 +59,7 @@ namespace Meep_2
                         string modeString = "Single";
                         if (mode == 1) modeString = "Multi";
 
-                        Stream strm = File.Open("Content\\Levels\\" + modeString + "\\MeepLevel_" + i + ".xml", FileMode.Open, FileAccess.Read, FileShare.Read);
+                        Stream strm = TitleContainer.OpenStream("Content/Levels/" + modeString + "/MeepLevel_" + i + ".xml");
                         XmlSerializer s = new XmlSerializer(typeof(LevelObject));
                         Level[mode,i] = (LevelObject)s.Deserialize(strm);
                         strm.Close();

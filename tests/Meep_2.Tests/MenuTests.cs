@@ -1,0 +1,74 @@
+using System.Collections;
+using System.IO;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+using static Meep_2.Tests.GameHost;
+
+namespace Meep_2.Tests
+{
+    public class MenuTests
+    {
+        [Fact]
+        public void EnterOnTheStartScreenOpensTheMenuWithTheTimesLoaded()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                if (Directory.Exists(SaveFolder)) Directory.Delete(SaveFolder, true);
+                Game1.sharedSaveDevice = new EasyStorage.SharedSaveDevice();
+                Assets.saveDevice = Game1.sharedSaveDevice;
+                Assets.HasLoadedSave = false;
+                GameProperties.GameState = GameProperties.GameStates.Menu;
+                MenuObject.MenuState = MenuObject.MenuStates.PressStart;
+                yield return 3;
+                Assert(!Assets.HasLoadedSave, "no times are loaded before a device is chosen");
+                yield return Tap(Keys.Enter);
+                Assert(MenuObject.MenuState == MenuObject.MenuStates.Menu, "Enter opens the main menu");
+                Assert(Assets.HasLoadedSave && Assets.MeepTimes[1] == "No time set...", "the times are loaded");
+            }
+        }
+
+        [Fact]
+        public void LoadTimesOpensTheFirstLevelsAndTwoPastEachSavedTime()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                Assert(Assets.MeepTimes[0] == "No time set..." && Assets.MeepTimes[29] == "No time set...", "with no file every slot is empty");
+                Assert(GameProperties.LevelUnlocked[3] && !GameProperties.LevelUnlocked[4], "with no file levels 0 to 3 are open");
+
+                Assets.MeepTimes[5] = "00:00:30";
+                Assets.SaveTimes();
+                Assets.MeepTimes[5] = null;
+                for (int i = 0; i < 30; i++) GameProperties.LevelUnlocked[i] = false;
+                Assets.LoadTimes();
+                Assert(Assets.MeepTimes[5] == "00:00:30" && Assets.MeepTimes[6] == "No time set...", "the saved times are read back");
+                Assert(GameProperties.LevelUnlocked[0] && GameProperties.LevelUnlocked[7] && !GameProperties.LevelUnlocked[8], "a time in slot 5 opens 0 to 7");
+                yield break;
+            }
+        }
+
+        [Fact]
+        public void EnterInTheLevelListStartsOnlyAnOpenLevel()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(false);
+                MenuObject.MenuState = MenuObject.MenuStates.ShowLevelList;
+                MenuObject.ActiveMenuItem = 0;
+                MenuObject.ActiveLevel = 4;
+                yield return Tap(Keys.Enter);
+                yield return 5;
+                Assert(MenuObject.TransitionState == MenuObject.TransitionStates.None && GameProperties.GameState == GameProperties.GameStates.Menu, "a locked level starts nothing");
+
+                yield return Tap(Keys.Up);
+                yield return Tap(Keys.Enter);
+                Assert(MenuObject.TransitionState == MenuObject.TransitionStates.FadeOut && GameProperties.ActiveLevel == 3, "an open level fades out");
+                yield return Until(() => GameProperties.GameState == GameProperties.GameStates.Play, "play", 120);
+                GameProperties.GameState = GameProperties.GameStates.Menu;
+            }
+        }
+    }
+}
