@@ -313,16 +313,16 @@ namespace Meep_2
                         && prevGamePadState.Buttons.B == ButtonState.Released))
                     TransitionState = TransitionStates.ToMenu;
 
-                // These conditions fire on release: the previous frame was fully down or up and
-                // the current frame is not. That toggles between the two volume rows, 0 being
-                // SoundFX and 1 being Music.
+                // These conditions fire on release: the previous frame had the key held or the
+                // stick fully down or up and the current frame does not. That toggles between
+                // the two volume rows, 0 being SoundFX and 1 being Music.
                 if (!Keyboard.GetState().IsKeyDown(Keys.Down) && GamePad.GetState(GameProperties.PlayerOne).DPad.Down != ButtonState.Pressed
-                    && prevGamePadState.DPad.Down == ButtonState.Released && GamePad.GetState(GameProperties.PlayerOne).ThumbSticks.Left.Y != -1 && prevGamePadState.ThumbSticks.Left.Y <= -1)
+                    && prevGamePadState.DPad.Down == ButtonState.Released && GamePad.GetState(GameProperties.PlayerOne).ThumbSticks.Left.Y != -1 && (prevGamePadState.ThumbSticks.Left.Y <= -1 || prevKeybState.IsKeyDown(Keys.Down)))
                     if (ActiveMenuSubItem == 0)
                         ActiveMenuSubItem = 1;
 
                 if (!Keyboard.GetState().IsKeyDown(Keys.Up) && GamePad.GetState(GameProperties.PlayerOne).DPad.Up != ButtonState.Pressed
-                    && prevGamePadState.DPad.Up == ButtonState.Released && GamePad.GetState(GameProperties.PlayerOne).ThumbSticks.Left.Y != 1 && prevGamePadState.ThumbSticks.Left.Y >= 1)
+                    && prevGamePadState.DPad.Up == ButtonState.Released && GamePad.GetState(GameProperties.PlayerOne).ThumbSticks.Left.Y != 1 && (prevGamePadState.ThumbSticks.Left.Y >= 1 || prevKeybState.IsKeyDown(Keys.Up)))
                     if (ActiveMenuSubItem == 1)
                         ActiveMenuSubItem = 0;
 

@@ -70,5 +70,24 @@ namespace Meep_2.Tests
                 GameProperties.GameState = GameProperties.GameStates.Menu;
             }
         }
+
+        [Fact]
+        public void DownInTheOptionsLetsLeftLowerTheMusicVolume()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                MenuObject.MenuState = MenuObject.MenuStates.Options;
+                MenuObject.ActiveMenuSubItem = 0;
+                GameProperties.SoundFXVol = GameProperties.SoundMusicVol = 1;
+                yield return Tap(Keys.Down);
+                Key(Keys.Left, true);
+                yield return 10;
+                Key(Keys.Left, false);
+                yield return Until(() => Keyboard.GetState().IsKeyUp(Keys.Left), "Left up");
+                Assert(GameProperties.SoundMusicVol < 1 && GameProperties.SoundFXVol == 1, "the music volume went down");
+            }
+        }
     }
 }
