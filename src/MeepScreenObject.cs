@@ -256,7 +256,7 @@ namespace Meep_2
                                 }
                             }
                         }
-                        else Levels.SetActiveLevel(GameProperties.ActiveLevel + 1);
+                        else if (GameProperties.ActiveLevel < 20) Levels.SetActiveLevel(GameProperties.ActiveLevel + 1);
                     }
                     #endregion
                 }

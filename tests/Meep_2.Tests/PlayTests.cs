@@ -1,0 +1,118 @@
+using System;
+using System.Collections;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+using static Meep_2.Tests.GameHost;
+
+namespace Meep_2.Tests
+{
+    public class PlayTests
+    {
+        /// <summary>Puts a Meep just above the topmost ledge, from which it bounces past the top.</summary>
+        public static void PlaceOnTop(MeepScreenObject meep)
+        {
+            Levels.TotalLevelObject level = Levels.ActiveLevelObject;
+            int top = -1;
+            for (int i = 0; i < level.Position.Length; i++)
+                if (level.TypeIndex[i] < 19 && (top < 0 || level.Position[i].Y < level.Position[top].Y)) top = i;
+            meep.MeepPosition = new Vector2(level.collRect[top].Center.X - 45, level.collRect[top].Top - 90);
+            meep.Velocity = Vector2.Zero;
+        }
+
+        static IEnumerable StartLevel(int level)
+        {
+            GameProperties.GameMode = GameProperties.GameModes.SinglePlayer;
+            Levels.SetActiveLevel(level);
+            GameProperties.GameState = GameProperties.GameStates.Play;
+            yield return Until(() => GameProperties.PlayState == GameProperties.PlayStates.Play, "play", 600);
+        }
+
+        [Fact]
+        public void ReachingTheTopSavesABetterTimeWithItsMedalAndGhostAndOpensTwoLevels()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                string ghost = Path.Combine(SaveFolder, "Meep2TimeSaves", "MeepGhost_3.sav");
+                MenuObject.MenuState = MenuObject.MenuStates.ShowLevelList;
+                MenuObject.ActiveMenuItem = 0;
+                MenuObject.ActiveLevel = 3;
+                yield return Tap(Keys.Enter);
+                yield return Until(() => GameProperties.PlayState == GameProperties.PlayStates.Play && GameProperties.GameState == GameProperties.GameStates.Play, "play", 800);
+                yield return 30;
+                PlaceOnTop(Game1.Meeps[0]);
+                yield return Until(() => GameProperties.PlayState == GameProperties.PlayStates.Victory, "victory", 200);
+                string time = Assets.MeepTimes[3];
+                Assert(time == Levels.LevelTimer.ToString() && GameProperties.ActiveTrophy == "Gold", "the time and the gold medal");
+                Assert(File.ReadAllLines(Path.Combine(SaveFolder, "Meep2TimeSaves", "MeepTime.sav"))[3] == time, "the time is saved");
+                Assert(GameProperties.LevelUnlocked[5] && !GameProperties.LevelUnlocked[6], "levels 4 and 5 open");
+                yield return Until(() => File.Exists(ghost) && File.ReadAllLines(ghost).Length > 30, "the ghost file");
+
+                yield return Tap(Keys.Space);
+                yield return Until(() => GameProperties.PlayState == GameProperties.PlayStates.Play, "play again", 600);
+                Levels.LevelTimer += TimeSpan.FromSeconds(45);
+                PlaceOnTop(Game1.Meeps[0]);
+                yield return Until(() => GameProperties.PlayState == GameProperties.PlayStates.Victory, "victory again", 200);
+                Assert(Assets.MeepTimes[3] == time && GameProperties.ActiveTrophy == "Bronze", "a slower finish keeps the time and gets bronze");
+                GameProperties.GameState = GameProperties.GameStates.Menu;
+            }
+        }
+
+        [Fact]
+        public void PPausesAndResumesAndPadBInThePauseFadesBackToTheMenu()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                yield return StartLevel(1);
+                yield return Tap(Keys.P);
+                Assert(GameProperties.PlayState == GameProperties.PlayStates.Pause, "P pauses");
+                yield return Tap(Keys.P);
+                Assert(GameProperties.PlayState == GameProperties.PlayStates.Play, "P resumes");
+                yield return Tap(Keys.P);
+                yield return Pad(PlayerIndex.One, Buttons.B);
+                Assert(Assets.FejdaUt, "B leaves");
+                yield return Until(() => GameProperties.GameState == GameProperties.GameStates.Menu, "the menu", 120);
+                Assert(MenuObject.TransitionState == MenuObject.TransitionStates.FadeIn && !Assets.FejdaUt, "the menu fades in");
+            }
+        }
+
+        [Fact]
+        public void TwentyMinutesRunOutOfTimeAndPadARestartsTheLevel()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                yield return StartLevel(2);
+                Levels.LevelTimer = TimeSpan.FromMinutes(20);
+                yield return 2;
+                Assert(GameProperties.PlayState == GameProperties.PlayStates.RanOutOfTime, "out of time");
+                yield return Pad(PlayerIndex.One, Buttons.A);
+                Assert(GameProperties.PlayState == GameProperties.PlayStates.ShowGoal && Levels.LevelTimer == TimeSpan.Zero, "the level starts again");
+                GameProperties.GameState = GameProperties.GameStates.Menu;
+            }
+        }
+
+        [Fact]
+        public void EnterOnTheLastLevelCompleteStaysThere()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(false);
+                yield return StartLevel(20);
+                PlaceOnTop(Game1.Meeps[0]);
+                yield return Until(() => GameProperties.PlayState == GameProperties.PlayStates.Victory, "victory", 200);
+                yield return Tap(Keys.Enter);
+                yield return 3;
+                Assert(GameProperties.ActiveLevel == 20 && GameProperties.PlayState == GameProperties.PlayStates.Victory, "still on level 20");
+                GameProperties.GameState = GameProperties.GameStates.Menu;
+            }
+        }
+    }
+}
