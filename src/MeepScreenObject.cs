@@ -113,6 +113,9 @@ namespace Meep_2
         public void Update(GameTime gameTime)
         {
             camera.Update(input);
+            // The jumps below compare with the keys of the last update, which the play branch
+            // refreshes before they are read.
+            KeyboardState lastKeyb = prevKeyb;
 
             // An open system guide forces a pause, so the game does not run underneath it.
             if (Guide.IsVisible) GameProperties.PlayState = GameProperties.PlayStates.Pause;
@@ -437,7 +440,7 @@ namespace Meep_2
 
                 // Random.Next's upper bound is exclusive, so a jump sets the speed from -17 to
                 // -13.
-                if (Keyboard.GetState().IsKeyDown(Keys.Space) && prevKeyb.IsKeyUp(Keys.Space))
+                if (Keyboard.GetState().IsKeyDown(Keys.Space) && lastKeyb.IsKeyUp(Keys.Space))
                     Velocity.Y = GameProperties.rnd.Next(-17, -12);
 
 
@@ -455,7 +458,7 @@ namespace Meep_2
                 }
                 else
                 {
-                    if (Keyboard.GetState().IsKeyDown(Keys.W) && prevKeyb.IsKeyUp(Keys.W))
+                    if (Keyboard.GetState().IsKeyDown(Keys.W) && lastKeyb.IsKeyUp(Keys.W))
                         Velocity.Y = GameProperties.rnd.Next(-17, -12);
 
                 }

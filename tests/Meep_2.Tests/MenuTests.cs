@@ -38,12 +38,12 @@ namespace Meep_2.Tests
                 Assert(Assets.MeepTimes[0] == "No time set..." && Assets.MeepTimes[29] == "No time set...", "with no file every slot is empty");
                 Assert(GameProperties.LevelUnlocked[3] && !GameProperties.LevelUnlocked[4], "with no file levels 0 to 3 are open");
 
-                Assets.MeepTimes[5] = "00:00:30";
+                Assets.MeepTimes[5] = "00:00:30.5000000";
                 Assets.SaveTimes();
                 Assets.MeepTimes[5] = null;
                 for (int i = 0; i < 30; i++) GameProperties.LevelUnlocked[i] = false;
                 Assets.LoadTimes();
-                Assert(Assets.MeepTimes[5] == "00:00:30" && Assets.MeepTimes[6] == "No time set...", "the saved times are read back");
+                Assert(Assets.MeepTimes[5] == "00:00:30.5000000" && Assets.MeepTimes[6] == "No time set...", "the saved times are read back");
                 Assert(GameProperties.LevelUnlocked[0] && GameProperties.LevelUnlocked[7] && !GameProperties.LevelUnlocked[8], "a time in slot 5 opens 0 to 7");
                 yield break;
             }

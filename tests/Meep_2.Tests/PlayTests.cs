@@ -62,6 +62,25 @@ namespace Meep_2.Tests
         }
 
         [Fact]
+        public void SpaceJumpsInMidAir()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                yield return StartLevel(1);
+                MeepScreenObject meep = Game1.Meeps[0];
+                meep.MeepPosition = new Vector2(1100, -100);
+                meep.Velocity = new Vector2(0, 10);
+                Key(Keys.Space, true);
+                yield return Until(() => Keyboard.GetState().IsKeyDown(Keys.Space), "Space down", 60);
+                Assert(meep.Velocity.Y <= -13, "Space jumps");
+                Key(Keys.Space, false);
+                GameProperties.GameState = GameProperties.GameStates.Menu;
+            }
+        }
+
+        [Fact]
         public void PPausesAndResumesAndPadBInThePauseFadesBackToTheMenu()
         {
             Run(Steps());
