@@ -15,6 +15,8 @@ namespace Meep_2
         /// <summary>Meeps[0] is player one and Meeps[1] player two.</summary>
         public static MeepScreenObject[] Meeps = new MeepScreenObject[2];
         public static SharedSaveDevice sharedSaveDevice;
+        /// <summary>The player who won the level in multiplayer, 1 or 2.</summary>
+        static int levelWinner;
 
         public Game1()
         {
@@ -108,7 +110,8 @@ namespace Meep_2
             GameProperties.PlayState = GameProperties.PlayStates.Victory;
             if (GameProperties.GameMode == GameProperties.GameModes.MultiPlayer)
             {
-                if (Meeps[0].Winner) GameProperties.ActiveTournament.Player1Won++;
+                levelWinner = Meeps[0].Winner ? 1 : 2;
+                if (levelWinner == 1) GameProperties.ActiveTournament.Player1Won++;
                 else GameProperties.ActiveTournament.Player2Won++;
                 return;
             }
@@ -169,6 +172,22 @@ namespace Meep_2
                     if (Guide.IsTrialMode && level >= 3) DrawCentered(Assets.LevelComplete1P_Overlay_Trial, 500);
                     else if (level == 20) DrawCentered(Assets.LevelComplete1P_Overlay_Last, 500);
                     else DrawCentered(Assets.LevelComplete1P_Overlay_Full, 500);
+                }
+                if (GameProperties.PlayState == GameProperties.PlayStates.Victory && multiPlayer)
+                {
+                    GameProperties.TournamentObject tournament = GameProperties.ActiveTournament;
+                    Texture2D panel = Assets.LevelComplete2P;
+                    string title = "Player " + levelWinner + " wins the level!";
+                    if (tournament.CurrentLevel == tournament.LevelsToPlay - 1)
+                    {
+                        panel = Assets.LevelCompleteTournament;
+                        if (tournament.Player1Won > tournament.Player2Won) title = "Player 1 wins the tournament!";
+                        else if (tournament.Player2Won > tournament.Player1Won) title = "Player 2 wins the tournament!";
+                        else title = "The tournament is a draw!";
+                    }
+                    DrawCentered(panel, 110);
+                    DrawCentered(Assets.BiggestFont, title, 160);
+                    DrawCentered(Assets.BiggestFont, tournament.Player1Won + " : " + tournament.Player2Won, 240);
                 }
                 if (Assets.BlackAlpha > 0)
                     spriteBatch.Draw(Assets.Black, new Rectangle(0, 0, 1280, 720), new Color(Assets.BlackAlpha, Assets.BlackAlpha, Assets.BlackAlpha, Assets.BlackAlpha));

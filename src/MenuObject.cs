@@ -532,6 +532,7 @@ namespace Meep_2
 
                             TransitionState = TransitionStates.FadeOut;
                             Assets.Ding.Play(0.8f * GameProperties.SoundFXVol, 0, 0);
+                            break;
                         }
                 
 
