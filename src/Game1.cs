@@ -46,7 +46,7 @@ namespace Meep_2
             Guide.EndShowMessageBox(result);
         }
 
-        /// <summary>Plays one track, looped at the music volume, and stops the other.</summary>
+        /// <summary>Plays one track, looped, and stops the other.</summary>
         static void PlayMusic(int track)
         {
             Assets.MusicInstance[1 - track].Stop();
