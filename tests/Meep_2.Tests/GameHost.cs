@@ -149,11 +149,15 @@ namespace Meep_2.Tests
             SDL_PushEvent(e);
         }
 
-        /// <summary>Presses a key for the updates until the game has seen it, then lets it go.</summary>
-        public static IEnumerable Tap(Keys key)
+        /// <summary>
+        /// Presses a key until the game has seen it, holds it for the given number of updates
+        /// more, then lets it go.
+        /// </summary>
+        public static IEnumerable Tap(Keys key, int heldFor = 0)
         {
             Key(key, true);
             yield return Until(() => Keyboard.GetState().IsKeyDown(key), key + " down", 60);
+            if (heldFor > 0) yield return heldFor;
             Key(key, false);
             yield return Until(() => Keyboard.GetState().IsKeyUp(key), key + " up", 60);
         }

@@ -82,10 +82,7 @@ namespace Meep_2.Tests
                 MenuObject.ActiveMenuSubItem = 0;
                 GameProperties.SoundFXVol = GameProperties.SoundMusicVol = 1;
                 yield return Tap(Keys.Down);
-                Key(Keys.Left, true);
-                yield return 10;
-                Key(Keys.Left, false);
-                yield return Until(() => Keyboard.GetState().IsKeyUp(Keys.Left), "Left up");
+                yield return Tap(Keys.Left, 10);
                 Assert(GameProperties.SoundMusicVol < 1 && GameProperties.SoundFXVol == 1, "the music volume went down");
             }
         }
