@@ -162,14 +162,19 @@ namespace Meep_2.Tests
             yield return Until(() => Keyboard.GetState().IsKeyUp(key), key + " up", 60);
         }
 
-        /// <summary>Presses a button of player's pad, the SDL virtual pad at that index.</summary>
-        public static IEnumerable Pad(PlayerIndex player, Buttons button)
+        /// <summary>Pushes a button of player's pad, the SDL virtual pad at that index, down or up.</summary>
+        public static void Button(PlayerIndex player, Buttons button, bool down)
         {
             int sdlButton = Array.IndexOf(new[] { Buttons.A, Buttons.B, Buttons.X, Buttons.Y, Buttons.Back, Buttons.BigButton, Buttons.Start }, button);
-            IntPtr joystick = SDL_JoystickOpen((int)player);
-            SDL_JoystickSetVirtualButton(joystick, sdlButton, 1);
+            SDL_JoystickSetVirtualButton(SDL_JoystickOpen((int)player), sdlButton, (byte)(down ? 1 : 0));
+        }
+
+        /// <summary>Presses a button of player's pad until the game has seen it, then lets it go.</summary>
+        public static IEnumerable Pad(PlayerIndex player, Buttons button)
+        {
+            Button(player, button, true);
             yield return Until(() => GamePad.GetState(player).IsButtonDown(button), button + " down", 60);
-            SDL_JoystickSetVirtualButton(joystick, sdlButton, 0);
+            Button(player, button, false);
             yield return Until(() => GamePad.GetState(player).IsButtonUp(button), button + " up", 60);
         }
     }

@@ -1,5 +1,8 @@
+using System;
 using System.Collections;
 using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static Meep_2.Tests.GameHost;
@@ -84,6 +87,82 @@ namespace Meep_2.Tests
                 yield return Tap(Keys.Down);
                 yield return Tap(Keys.Left, 10);
                 Assert(GameProperties.SoundMusicVol < 1 && GameProperties.SoundFXVol == 1, "the music volume went down");
+            }
+        }
+
+        [Fact]
+        public void UpAndDownWrapInTheTrialMenuStopOnQuitInTheFullGameAndPadBGoesBackToTheStart()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                MenuObject.ActiveMenuItem = 0;
+                yield return Tap(Keys.Up);
+                Assert(MenuObject.ActiveMenuItem == 5, "Up from the first entry goes to Quit Game");
+                yield return Tap(Keys.Down);
+                Assert(MenuObject.ActiveMenuItem == 0, "Down from Quit Game goes to the first entry");
+
+                Fresh(false);
+                MenuObject.ActiveMenuItem = 4;
+                yield return Tap(Keys.Down);
+                Assert(MenuObject.ActiveMenuItem == 4, "in the full game Down stays on Quit Game");
+                yield return Pad(PlayerIndex.One, Buttons.B);
+                Assert(MenuObject.MenuState == MenuObject.MenuStates.PressStart, "B goes back to the start screen");
+            }
+        }
+
+        [Fact]
+        public void HoldingDownAndUpScrollsHowToPlayBetweenItsEnds()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                MenuObject.MenuState = MenuObject.MenuStates.Howtoplay;
+                MenuObject.HowtoplayRect.Y = 1580;
+                yield return Tap(Keys.Down, 10);
+                Assert(MenuObject.HowtoplayRect.Y == 1600, "Down scrolls to the end and stops there");
+                MenuObject.HowtoplayRect.Y = 20;
+                yield return Tap(Keys.Up, 10);
+                Assert(MenuObject.HowtoplayRect.Y == 0, "Up scrolls back and stops at the top");
+            }
+        }
+
+        [Fact]
+        public void QuitGameOpensTheCreditsWherePadBExits()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                MenuObject.ActiveMenuItem = 5;
+                yield return Tap(Keys.Enter);
+                yield return Until(() => MenuObject.MenuState == MenuObject.MenuStates.Credits, "the credits", 300);
+                Button(PlayerIndex.One, Buttons.B, true);
+                yield return Until(() => GameProperties.GameState == GameProperties.GameStates.Exit, "B to exit", 60);
+                // The game keeps running for the other tests.
+                GameProperties.GameState = GameProperties.GameStates.Menu;
+                MenuObject.MenuState = MenuObject.MenuStates.Menu;
+                Button(PlayerIndex.One, Buttons.B, false);
+            }
+        }
+
+        [Fact]
+        public void UnlockFullGameInTheTrialShowsTheMarketplaceRefusal()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                MenuObject.ActiveMenuItem = 4;
+                TextWriter console = Console.Out;
+                StringWriter output = new StringWriter();
+                Console.SetOut(output);
+                yield return Tap(Keys.Enter);
+                Console.SetOut(console);
+                Assert(output.ToString().Contains("Meep Meep Marketplace Information: "), "the marketplace refuses");
+                Assert(Guide.IsTrialMode, "the game stays in trial mode");
             }
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static Meep_2.Tests.GameHost;
@@ -30,7 +31,7 @@ namespace Meep_2.Tests
         }
 
         [Fact]
-        public void ReachingTheTopSavesABetterTimeWithItsMedalAndGhostAndOpensTwoLevels()
+        public void ReachingTheTopSavesABetterTimeWithItsMedalAndGhostAndOpensTwoLevelsAndTheRetryShowsTheGhost()
         {
             Run(Steps());
             IEnumerable Steps()
@@ -50,9 +51,18 @@ namespace Meep_2.Tests
                 Assert(File.ReadAllLines(Path.Combine(SaveFolder, "Meep2TimeSaves", "MeepTime.sav"))[3] == time, "the time is saved");
                 Assert(GameProperties.LevelUnlocked[5] && !GameProperties.LevelUnlocked[6], "levels 4 and 5 open");
                 yield return Until(() => File.Exists(ghost) && File.ReadAllLines(ghost).Length > 30, "the ghost file");
+                MeepScreenObject meep = Game1.Meeps[0];
+                Vector2[] run = meep.GhostPositionRecorder;
+                int last = meep.ActiveGhostFrame - 1;
 
                 yield return Tap(Keys.Space);
+                Assert(meep.GhostPositionPlayer[0] == run[0] && meep.GhostPositionPlayer[last] == run[last], "the retry loads the saved run for the ghost");
                 yield return Until(() => GameProperties.PlayState == GameProperties.PlayStates.Play, "play again", 600);
+                bool shown = meep.ShowGhost;
+                yield return Pad(PlayerIndex.One, Buttons.Y);
+                Assert(meep.ShowGhost != shown, "Y hides the ghost");
+                yield return Pad(PlayerIndex.One, Buttons.Y);
+                Assert(meep.ShowGhost == shown, "Y shows it again");
                 Levels.LevelTimer += TimeSpan.FromSeconds(45);
                 PlaceOnTop(Game1.Meeps[0]);
                 yield return Until(() => GameProperties.PlayState == GameProperties.PlayStates.Victory, "victory again", 200);
@@ -130,6 +140,59 @@ namespace Meep_2.Tests
                 yield return Tap(Keys.Enter);
                 yield return 3;
                 Assert(GameProperties.ActiveLevel == 20 && GameProperties.PlayState == GameProperties.PlayStates.Victory, "still on level 20");
+                GameProperties.GameState = GameProperties.GameStates.Menu;
+            }
+        }
+
+        [Fact]
+        public void PadBackRestartsTheLevel()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                yield return StartLevel(1);
+                yield return 30;
+                Game1.Meeps[0].MeepPosition = new Vector2(600, -300);
+                yield return Pad(PlayerIndex.One, Buttons.Back);
+                Assert(GameProperties.PlayState == GameProperties.PlayStates.ShowGoal && Levels.LevelTimer == TimeSpan.Zero
+                    && Game1.Meeps[0].MeepPosition == new Vector2(300, 500), "the level starts again");
+                GameProperties.GameState = GameProperties.GameStates.Menu;
+            }
+        }
+
+        [Fact]
+        public void APlayerWhosePadIsNotConnectedPausesPlay()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                yield return StartLevel(1);
+                PlayerIndex pad = Game1.Meeps[0].MyPlayerIndex;
+                Game1.Meeps[0].MyPlayerIndex = PlayerIndex.Three;
+                yield return 2;
+                Game1.Meeps[0].MyPlayerIndex = pad;
+                Assert(GameProperties.PlayState == GameProperties.PlayStates.Pause, "play pauses");
+                GameProperties.GameState = GameProperties.GameStates.Menu;
+            }
+        }
+
+        [Fact]
+        public void TheMenuTrackPlaysInTheMenuAndTheGameTrackLoopedAtTheMusicVolumeInPlay()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                yield return 2;
+                Assert(Assets.MusicInstance[0].State == SoundState.Playing && Assets.MusicInstance[1].State == SoundState.Stopped, "the menu track plays alone");
+                GameProperties.SoundMusicVol = 0.5f;
+                yield return StartLevel(1);
+                SoundEffectInstance track = Assets.MusicInstance[1];
+                Assert(track.State == SoundState.Playing && track.IsLooped && track.Volume == 0.5f
+                    && Assets.MusicInstance[0].State == SoundState.Stopped, "the game track plays alone, looped, at the music volume");
+                GameProperties.SoundMusicVol = 1;
                 GameProperties.GameState = GameProperties.GameStates.Menu;
             }
         }
