@@ -145,6 +145,7 @@ namespace Meep_2.Tests
                 GameProperties.GameState = GameProperties.GameStates.Menu;
                 MenuObject.MenuState = MenuObject.MenuStates.Menu;
                 Button(PlayerIndex.One, Buttons.B, false);
+                yield return Until(() => GamePad.GetState(PlayerIndex.One).IsButtonUp(Buttons.B), "B up", 60);
             }
         }
 
