@@ -41,7 +41,7 @@ namespace Meep_2
         /// <summary>
         /// Indexed [mode, level], where mode is the int value of GameModes (0 single, 1 multi).
         /// </summary>
-        public static LevelObject[,] Level = new LevelObject[2,21];
+        public static LevelObject[,] Level = new LevelObject[2,30];
 
         /// <summary>
         /// Any exception while reading a file is swallowed, so a missing or unreadable level leaves
@@ -59,10 +59,11 @@ namespace Meep_2
                         string modeString = "Single";
                         if (mode == 1) modeString = "Multi";
 
-                        Stream strm = TitleContainer.OpenStream("Content/Levels/" + modeString + "/MeepLevel_" + i + ".xml");
-                        XmlSerializer s = new XmlSerializer(typeof(LevelObject));
-                        Level[mode,i] = (LevelObject)s.Deserialize(strm);
-                        strm.Close();
+                        using (Stream strm = TitleContainer.OpenStream("Content/Levels/" + modeString + "/MeepLevel_" + i + ".xml"))
+                        {
+                            XmlSerializer s = new XmlSerializer(typeof(LevelObject));
+                            Level[mode,i] = (LevelObject)s.Deserialize(strm);
+                        }
                     }
                     catch (Exception)
                     {
@@ -94,7 +95,7 @@ namespace Meep_2
             GameProperties.FinishedColor = new Color(0, 0, 0, 0);
             ActiveLevelObject = new TotalLevelObject();
             
-            ActiveLevelObject.Position = Level[(int)GameProperties.GameMode, level].Position;
+            ActiveLevelObject.Position = (Vector2[])Level[(int)GameProperties.GameMode, level].Position.Clone();
             ActiveLevelObject.TypeIndex = Level[(int)GameProperties.GameMode, level].TypeIndex;
             ActiveLevelObject.collRect = new Rectangle[ActiveLevelObject.Position.Length];
             
@@ -282,7 +283,7 @@ namespace Meep_2
 
                     ActiveLevelObject.Position[i].X += Velocity[i];
 
-                    ActiveLevelObject.collRect[i].X = (int)ActiveLevelObject.Position[i].X;
+                    ActiveLevelObject.collRect[i].X = (int)ActiveLevelObject.Position[i].X + 7;
                 }
 
                 // 254 marks a ledge that is not fading. Any lower value fades by 5 per update and
