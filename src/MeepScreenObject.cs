@@ -342,7 +342,12 @@ namespace Meep_2
             // Pause has already returned above, so only Play and Victory reach the physics.
             if (GameProperties.PlayState != GameProperties.PlayStates.Play
                 && GameProperties.PlayState != GameProperties.PlayStates.Victory
-                && GameProperties.PlayState != GameProperties.PlayStates.Pause) return;
+                && GameProperties.PlayState != GameProperties.PlayStates.Pause)
+            {
+                prevGPad = GamePad.GetState(MyPlayerIndex);
+                prevKeyb = Keyboard.GetState();
+                return;
+            }
             #endregion
 
             if (GameProperties.GameMode == GameProperties.GameModes.SinglePlayer)
@@ -440,7 +445,7 @@ namespace Meep_2
 
                 // Random.Next's upper bound is exclusive, so a jump sets the speed from -17 to
                 // -13.
-                if (Keyboard.GetState().IsKeyDown(Keys.Space) && lastKeyb.IsKeyUp(Keys.Space))
+                if (PlayerNumber == GameProperties.PlayerEnum.PlayerOne && Keyboard.GetState().IsKeyDown(Keys.Space) && lastKeyb.IsKeyUp(Keys.Space))
                     Velocity.Y = GameProperties.rnd.Next(-17, -12);
 
 
@@ -766,8 +771,7 @@ namespace Meep_2
 
 
             #region Pre-level info screen
-            if (GameProperties.GameState == GameProperties.GameStates.Play && GameProperties.PlayState == GameProperties.PlayStates.Play ||
-                                GameProperties.PlayState == GameProperties.PlayStates.CountDown)
+            if (GameProperties.GameState == GameProperties.GameStates.Play && GameProperties.PlayState == GameProperties.PlayStates.CountDown)
             {
 
                 #region Draw beginning level info screen

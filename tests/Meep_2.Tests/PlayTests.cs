@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static Meep_2.Tests.GameHost;
@@ -67,6 +68,40 @@ namespace Meep_2.Tests
                 PlaceOnTop(Game1.Meeps[0]);
                 yield return Until(() => GameProperties.PlayState == GameProperties.PlayStates.Victory, "victory again", 200);
                 Assert(Assets.MeepTimes[3] == time && GameProperties.ActiveTrophy == "Bronze", "a slower finish keeps the time and gets bronze");
+                GameProperties.GameState = GameProperties.GameStates.Menu;
+            }
+        }
+
+        /// <summary>What player one's view draws in the given play state.</summary>
+        static Color[] DrawView(GameProperties.PlayStates state)
+        {
+            GameProperties.PlayStates was = GameProperties.PlayState;
+            GameProperties.PlayState = state;
+            GraphicsDevice device = Assets.Black.GraphicsDevice;
+            using (RenderTarget2D target = new RenderTarget2D(device, 1280, 720))
+            using (SpriteBatch batch = new SpriteBatch(device))
+            {
+                device.SetRenderTarget(target);
+                Game1.Meeps[0].Draw(batch, device);
+                device.SetRenderTarget(null);
+                GameProperties.PlayState = was;
+                Color[] pixels = new Color[1280 * 720];
+                target.GetData(pixels);
+                return pixels;
+            }
+        }
+
+        [Fact]
+        public void TheLevelInfoIsDrawnInTheCountdownAndNotInPlay()
+        {
+            Run(Steps());
+            IEnumerable Steps()
+            {
+                Fresh(true);
+                yield return StartLevel(1);
+                Color[] plain = DrawView(GameProperties.PlayStates.Victory);
+                Assert(!plain.AsSpan().SequenceEqual(DrawView(GameProperties.PlayStates.CountDown)), "the countdown shows the level info");
+                Assert(plain.AsSpan().SequenceEqual(DrawView(GameProperties.PlayStates.Play)), "play does not");
                 GameProperties.GameState = GameProperties.GameStates.Menu;
             }
         }
