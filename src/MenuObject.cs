@@ -313,16 +313,16 @@ namespace Meep_2
                         && prevGamePadState.Buttons.B == ButtonState.Released))
                     TransitionState = TransitionStates.ToMenu;
 
-                // These conditions fire on release: the previous frame had the key held or the
-                // stick fully down or up and the current frame does not. That toggles between
+                // These conditions fire on release: the previous frame had the key or D-pad held or
+                // the stick fully down or up and the current frame does not. That toggles between
                 // the two volume rows, 0 being SoundFX and 1 being Music.
                 if (!Keyboard.GetState().IsKeyDown(Keys.Down) && GamePad.GetState(GameProperties.PlayerOne).DPad.Down != ButtonState.Pressed
-                    && prevGamePadState.DPad.Down == ButtonState.Released && GamePad.GetState(GameProperties.PlayerOne).ThumbSticks.Left.Y != -1 && (prevGamePadState.ThumbSticks.Left.Y <= -1 || prevKeybState.IsKeyDown(Keys.Down)))
+                    && GamePad.GetState(GameProperties.PlayerOne).ThumbSticks.Left.Y != -1 && (prevGamePadState.ThumbSticks.Left.Y <= -1 || prevKeybState.IsKeyDown(Keys.Down) || prevGamePadState.DPad.Down == ButtonState.Pressed))
                     if (ActiveMenuSubItem == 0)
                         ActiveMenuSubItem = 1;
 
                 if (!Keyboard.GetState().IsKeyDown(Keys.Up) && GamePad.GetState(GameProperties.PlayerOne).DPad.Up != ButtonState.Pressed
-                    && prevGamePadState.DPad.Up == ButtonState.Released && GamePad.GetState(GameProperties.PlayerOne).ThumbSticks.Left.Y != 1 && (prevGamePadState.ThumbSticks.Left.Y >= 1 || prevKeybState.IsKeyDown(Keys.Up)))
+                    && GamePad.GetState(GameProperties.PlayerOne).ThumbSticks.Left.Y != 1 && (prevGamePadState.ThumbSticks.Left.Y >= 1 || prevKeybState.IsKeyDown(Keys.Up) || prevGamePadState.DPad.Up == ButtonState.Pressed))
                     if (ActiveMenuSubItem == 1)
                         ActiveMenuSubItem = 0;
 
@@ -476,7 +476,7 @@ namespace Meep_2
 
             }
 
-            if (MenuState == MenuStates.Player2PressStart)
+            if (MenuState == MenuStates.Player2PressStart && TransitionState == TransitionStates.None)
             {
                 if (GamePad.GetState(GameProperties.PlayerOne).Buttons.B == ButtonState.Pressed
                         && prevGamePadState.Buttons.B == ButtonState.Released)
@@ -817,7 +817,7 @@ namespace Meep_2
             if (MenuState == MenuStates.Player2PressStart)
                 spriteBatch.DrawString(Assets.BiggestFont, "Player 2 - Press Start", new Vector2(640f - Assets.BiggestFont.MeasureString("Player 2 - Press Start").X / 2, 330), Color.Black);
             if (MenuState == MenuStates.PressStart)
-                spriteBatch.DrawString(Assets.MediumBiggest, "Press start", new Vector2(640 - (int)Assets.MediumBiggest.MeasureString("PRESS START").X / 2, 370), Color.Black);
+                spriteBatch.DrawString(Assets.MediumBiggest, "Press start", new Vector2(640 - (int)Assets.MediumBiggest.MeasureString("Press start").X / 2, 370), Color.Black);
 
             if (MenuState == MenuStates.Options || TransitionState == TransitionStates.ToOptions)
             {

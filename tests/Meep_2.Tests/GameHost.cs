@@ -165,7 +165,8 @@ namespace Meep_2.Tests
         /// <summary>Pushes a button of player's pad, the SDL virtual pad at that index, down or up.</summary>
         public static void Button(PlayerIndex player, Buttons button, bool down)
         {
-            int sdlButton = Array.IndexOf(new[] { Buttons.A, Buttons.B, Buttons.X, Buttons.Y, Buttons.Back, Buttons.BigButton, Buttons.Start }, button);
+            int sdlButton = Array.IndexOf(new[] { Buttons.A, Buttons.B, Buttons.X, Buttons.Y, Buttons.Back, Buttons.BigButton, Buttons.Start,
+                Buttons.LeftStick, Buttons.RightStick, Buttons.LeftShoulder, Buttons.RightShoulder, Buttons.DPadUp, Buttons.DPadDown }, button);
             SDL_JoystickSetVirtualButton(SDL_JoystickOpen((int)player), sdlButton, (byte)(down ? 1 : 0));
         }
 

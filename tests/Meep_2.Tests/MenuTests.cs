@@ -75,7 +75,7 @@ namespace Meep_2.Tests
         }
 
         [Fact]
-        public void DownInTheOptionsLetsLeftLowerTheMusicVolume()
+        public void DownInTheOptionsLetsLeftLowerTheMusicVolumeAndTheDPadPicksTheRows()
         {
             Run(Steps());
             IEnumerable Steps()
@@ -87,6 +87,10 @@ namespace Meep_2.Tests
                 yield return Tap(Keys.Down);
                 yield return Tap(Keys.Left, 10);
                 Assert(GameProperties.SoundMusicVol < 1 && GameProperties.SoundFXVol == 1, "the music volume went down");
+                yield return Pad(PlayerIndex.One, Buttons.DPadUp);
+                Assert(MenuObject.ActiveMenuSubItem == 0, "D-pad up picks the sound effects");
+                yield return Pad(PlayerIndex.One, Buttons.DPadDown);
+                Assert(MenuObject.ActiveMenuSubItem == 1, "D-pad down picks the music");
             }
         }
 
