@@ -84,7 +84,7 @@ namespace Meep_2
                ((Texture.Width - 20) / Scale), (20) / Scale);
                 FullRectangle = new Rectangle((int)Position.X, (int)Position.Y,
                ((Texture.Width) / Scale), (84) / Scale);
-                HeadRectangle = new Rectangle((int)Position.X + 20, (int)Position.Y,
+                HeadRectangle = new Rectangle((int)Position.X + 20 / Scale, (int)Position.Y,
                ((Texture.Width - 40) / Scale), (10) / Scale);
                 ActiveFrame = 6;
                 // Each later test overrides the earlier ones, so the last one that holds wins.
