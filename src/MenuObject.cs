@@ -797,9 +797,7 @@ namespace Meep_2
                             spriteBatch.Draw(Arrows, new Vector2(380 - Arrows.Width / 2 + DrawPos.X, 370), Color.White);
                             spriteBatch.DrawString(Assets.BiggerFont, "Select number of Levels to play in tournament!", new Vector2(MenuSubPos.X + 380 - Assets.BiggerFont.MeasureString("Select number of Levels to play in tournament!").X / 2f, 300), Color.Gray);
 
-                            // The tournament count is centred using the width of ActiveMenuSubItem
-                            // rather than NumberOfLevels.
-                            spriteBatch.DrawString(Assets.BiggestFont, Convert.ToString(NumberOfLevels), new Vector2(MenuSubPos.X + 385 - Assets.BiggestFont.MeasureString(Convert.ToString(ActiveMenuSubItem)).X / 2f, 415), Color.Black);
+                            spriteBatch.DrawString(Assets.BiggestFont, Convert.ToString(NumberOfLevels), new Vector2(MenuSubPos.X + 385 - Assets.BiggestFont.MeasureString(Convert.ToString(NumberOfLevels)).X / 2f, 415), Color.Black);
                             
                         }
 
