@@ -14,7 +14,7 @@ namespace Meep_2
     public static class Assets
     {
         //Menu textures
-        public static Texture2D Randoutoftime;
+        public static Texture2D RanOutOfTime;
         public static SpriteFont Font2;
         public static Texture2D SkyGradient;
         public static byte SkyGradientAlpha = 0;
@@ -180,7 +180,7 @@ namespace Meep_2
             }
             LevelInfo_Play = Content.Load<Texture2D>("LevelInfo_Play");
             SkyGradient = Content.Load<Texture2D>("SkyGradient");
-            Randoutoftime = Content.Load<Texture2D>("RanOutOfTime");
+            RanOutOfTime = Content.Load<Texture2D>("RanOutOfTime");
             Black = Content.Load<Texture2D>("Black");
             MenuFont = Content.Load<SpriteFont>("MenuFont");
             Click = Content.Load<SoundEffect>("Click");

@@ -160,7 +160,7 @@ namespace Meep_2
                     DrawCentered(Assets.PauseScreen_Overlay, (720 - Assets.PauseScreen_Overlay.Height) / 2);
                 }
                 if (GameProperties.PlayState == GameProperties.PlayStates.RanOutOfTime)
-                    DrawCentered(Assets.Randoutoftime, (720 - Assets.Randoutoftime.Height) / 2);
+                    DrawCentered(Assets.RanOutOfTime, (720 - Assets.RanOutOfTime.Height) / 2);
                 if (GameProperties.PlayState == GameProperties.PlayStates.Victory && !multiPlayer)
                 {
                     int level = GameProperties.ActiveLevel;
