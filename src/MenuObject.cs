@@ -54,7 +54,7 @@ namespace Meep_2
         static Color TextColor = new Color(185, 0, 0, 255);
         static Color BorderColor = Color.Black;
         public static String[] MenuItems = { "Singleplayer", "Multiplayer", "Options", "How to play", "Unlock full game", "Quit Game" };
-        public static int Menuitemsoff = 0;
+        public static int MenuItemsOffset = 0;
         static int NumberOfLevels = 1;
         public static int ActiveMenuItem = 0;
         public static int ActiveMenuSubItem = 0;
@@ -88,12 +88,12 @@ namespace Meep_2
         public static Rectangle HowtoplayRect = new Rectangle(0, 0, 1280, 458);
         public static void Update(GameTime gameTime)
         {
-            // The list is rebuilt every frame once the game is no longer a trial. Menuitemsoff
+            // The list is rebuilt every frame once the game is no longer a trial. MenuItemsOffset
             // shifts the shorter list down by 50 pixels.
             if (!Guide.IsTrialMode)
             {
                 MenuItems = new string[] { "Singleplayer", "Multiplayer", "Options", "How to play", "Quit Game" };
-                Menuitemsoff = 50;
+                MenuItemsOffset = 50;
             }
             
             // In trial mode, Y opens the marketplace from any menu screen. If the profile cannot
@@ -653,16 +653,16 @@ namespace Meep_2
                 {
                     if (i == ActiveMenuItem)
                     {
-                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + Menuitemsoff) + new Vector2(-2, 0), BorderColor);
-                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + Menuitemsoff) + new Vector2(2, 0), BorderColor);
-                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + Menuitemsoff) + new Vector2(0, 2), BorderColor);
-                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + Menuitemsoff) + new Vector2(0, -2), BorderColor);
-                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + Menuitemsoff) + new Vector2(-2, -2), BorderColor);
-                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + Menuitemsoff) + new Vector2(2, 2), BorderColor);
-                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + Menuitemsoff) + new Vector2(-2, 2), BorderColor);
-                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + Menuitemsoff) + new Vector2(2, -2), BorderColor);
+                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + MenuItemsOffset) + new Vector2(-2, 0), BorderColor);
+                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + MenuItemsOffset) + new Vector2(2, 0), BorderColor);
+                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + MenuItemsOffset) + new Vector2(0, 2), BorderColor);
+                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + MenuItemsOffset) + new Vector2(0, -2), BorderColor);
+                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + MenuItemsOffset) + new Vector2(-2, -2), BorderColor);
+                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + MenuItemsOffset) + new Vector2(2, 2), BorderColor);
+                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + MenuItemsOffset) + new Vector2(-2, 2), BorderColor);
+                        spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + MenuItemsOffset) + new Vector2(2, -2), BorderColor);
                     }
-                    spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + Menuitemsoff), new Color(56,153,194,254));
+                    spriteBatch.DrawString(Assets.MenuFont, MenuItems[i], MenuPos + new Vector2(-(Assets.MenuFont.MeasureString(MenuItems[i]) / 2).X, (i * 60) + MenuItemsOffset), new Color(56,153,194,254));
                 }
 
                 
