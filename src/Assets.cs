@@ -345,9 +345,8 @@ namespace Meep_2
                     });
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string errorMessage = e.Message;
             }
         }
 
@@ -398,9 +397,8 @@ namespace Meep_2
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string errorMessage = e.Message;
             }
         }
     }

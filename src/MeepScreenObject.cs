@@ -369,9 +369,8 @@ namespace Meep_2
                     GhostAnimationFrameRecorder[ActiveGhostFrame] = ActiveFrame;
                     ActiveGhostFrame++;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    String s = e.Message;;
                 }
             }
 
@@ -596,8 +595,6 @@ namespace Meep_2
                 {
                     Velocity.Y = 0;
 
-                    float knas = MeepPosition.Y - (Levels.ActiveLevelObject.Position[i].Y + Assets.LedgeTexture[4].Height + 1);
-
                     MeepPosition.Y = Levels.ActiveLevelObject.Position[i].Y + Assets.LedgeTexture[4].Height + 1;
 
                     Assets.Clink.Play(0.5f * GameProperties.SoundFXVol, 0, 0);
@@ -716,7 +713,6 @@ namespace Meep_2
 
             float DisplayY = Math.Abs(camera.Position.Y);
             DisplayY /= (int)ClimbHeight;
-            int DisplayInt = (int)DisplayY;
             Assets.SkyGradientAlpha = (byte)DisplayY;
 
 
@@ -757,9 +753,8 @@ namespace Meep_2
                     #endregion
 
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    e.Message.ToString();
                 }
             }
             #endregion

@@ -707,7 +707,7 @@ namespace Meep_2
 
 
                                 spriteBatch.Draw(LevelInfoBackground, DrawPos, LevelColor);
-                                spriteBatch.DrawString(Assets.Font1, Convert.ToString(i + "."), DrawPos + new Vector2(25, 17), CircleFontColor);
+                                spriteBatch.DrawString(Assets.Font1, i + ".", DrawPos + new Vector2(25, 17), CircleFontColor);
                                 spriteBatch.DrawString(Assets.Font1, Assets.LevelNames[i], new Vector2(DrawPos.X + (380f - Assets.Font1.MeasureString(Assets.LevelNames[i]).X / 2f), 17 + DrawPos.Y), CircleFontColor);
                                                                 
                                 spriteBatch.DrawString(Assets.Font2, Convert.ToString(Assets.GoldTimes[i]), new Vector2(DrawPos.X + 747 - 260, 50 + DrawPos.Y), CircleFontColor);
@@ -740,7 +740,7 @@ namespace Meep_2
                                     // 11, that is 11 characters from index 3. If the string is too
                                     // short, Substring throws and the catch below draws the comma
                                     // variant instead.
-                                    string BestTimeMessage = Convert.ToString("Best time: " + Assets.MeepTimes[i].Substring(3, Assets.MeepTimes[i].IndexOf('.')));
+                                    string BestTimeMessage = "Best time: " + Assets.MeepTimes[i].Substring(3, Assets.MeepTimes[i].IndexOf('.'));
                                     if (Assets.MeepTimes[i].StartsWith("No"))
                                         BestTimeMessage = Assets.MeepTimes[i];
                                     if (!GameProperties.LevelUnlocked[i])
@@ -756,16 +756,14 @@ namespace Meep_2
                                     
                                     spriteBatch.DrawString(Assets.Font1, BestTimeMessage, DrawPos + new Vector2(152, 50), CircleFontColor);
                                 }
-                                catch(Exception e)
+                                catch(Exception)
                                 {
-                                    string a = e.Message;
-
                                     try
                                     {
                                         // This path is used when the first Substring threw. It
                                         // retries with ',' as the length bound, and is drawn at a
                                         // different offset.
-                                        spriteBatch.DrawString(Assets.Font1, Convert.ToString("Best time: " + Assets.MeepTimes[i].Substring(3, Assets.MeepTimes[i].IndexOf(','))), DrawPos + new Vector2(5, 30), CircleFontColor);
+                                        spriteBatch.DrawString(Assets.Font1, "Best time: " + Assets.MeepTimes[i].Substring(3, Assets.MeepTimes[i].IndexOf(',')), DrawPos + new Vector2(5, 30), CircleFontColor);
                                     }
                                     finally
                                     {
