@@ -23,6 +23,13 @@ namespace Meep_2.Tests
             meep.Velocity = Vector2.Zero;
         }
 
+        /// <summary>The file's line count, or 0 while it is missing or still being written.</summary>
+        static int LinesIn(string path)
+        {
+            try { return File.ReadAllLines(path).Length; }
+            catch (IOException) { return 0; }
+        }
+
         static IEnumerable StartLevel(int level)
         {
             GameProperties.GameMode = GameProperties.GameModes.SinglePlayer;
@@ -51,8 +58,8 @@ namespace Meep_2.Tests
                 Assert(time == Levels.LevelTimer.ToString() && GameProperties.ActiveTrophy == "Gold", "the time and the gold medal");
                 Assert(File.ReadAllLines(Path.Combine(SaveFolder, "Meep2TimeSaves", "MeepTime.sav"))[3] == time, "the time is saved");
                 Assert(GameProperties.LevelUnlocked[5] && !GameProperties.LevelUnlocked[6], "levels 4 and 5 open");
-                yield return Until(() => File.Exists(ghost) && File.ReadAllLines(ghost).Length > 30, "the ghost file");
                 MeepScreenObject meep = Game1.Meeps[0];
+                yield return Until(() => LinesIn(ghost) == meep.ActiveGhostFrame + 1, "the whole ghost file");
                 Vector2[] run = meep.GhostPositionRecorder;
                 int last = meep.ActiveGhostFrame - 1;
 
